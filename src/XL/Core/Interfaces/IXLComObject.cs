@@ -1,0 +1,18 @@
+using System;
+using XL.Core.Wrappers;
+
+namespace XL.Core.Interfaces
+{
+    /// <summary>
+    /// Disposing releases the wrapped automation object; IsDisposed then reports true.
+    /// </summary>
+    public interface IXLComObject : IDisposable
+    {
+        string Name { get; }
+
+        bool IsNull { get; }
+
+        bool IsDisposed { get; }
+    }
+
+}
