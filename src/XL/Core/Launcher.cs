@@ -69,7 +69,7 @@ namespace XL.Core
         /// <summary>
         /// The launch window is modal, so this returns only after it closes.
         /// </summary>
-        public void Start(Window LauncherWindowOwner)
+        public void Start(System.Windows.Window LauncherWindowOwner)
         {
             LauncherWindow launcher = null;
             try

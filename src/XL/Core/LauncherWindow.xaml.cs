@@ -26,7 +26,7 @@ namespace XL.Core
     /// <summary>
     /// LauncherWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class LauncherWindow : Window
+    public partial class LauncherWindow : System.Windows.Window
     {
         #region 启动参数Window
         /// <summary>

@@ -24,7 +24,7 @@ namespace XL.Core
         private IEnumerable<Process> Processes => Process.GetProcessesByName("EXCEL").Where(p => p.SessionId == SessionId);
         public IEnumerable<int> ProcessIds => Processes.Select(p => p.Id).ToArray();
 
-        private static Window TryGetExcelWindow(Process process)
+        private static Microsoft.Office.Interop.Excel.Window TryGetExcelWindow(Process process)
         {
             try
             {
@@ -35,7 +35,7 @@ namespace XL.Core
             }
         }
 
-        public Window[] XlWindows => Processes
+        public Microsoft.Office.Interop.Excel.Window[] XlWindows => Processes
             .Where(it => it.IsVisible())
             .Select(TryGetExcelWindow)
             .Where(it => it != null)

@@ -10,7 +10,7 @@ namespace XL.Core.Authentication
     /// <summary>
     /// AuthenticatorWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class AuthenticatorWindow : Window
+    public partial class AuthenticatorWindow : System.Windows.Window
     {
         public AuthenticatorWindow()
         {

@@ -27,7 +27,7 @@ namespace XL.Core.Authentication
 
             var selectedProfile = new JObject();
             // The profile id comes from ToGuid on the name, so it depends only on the name.
-            selectedProfile.Add("id", DisplayName.ToGuid().ToString("N"));
+            selectedProfile.Add("id", SomethingUseful.ToGuid(DisplayName).ToString("N"));
             selectedProfile.Add("name", DisplayName);
 
             result.Add("selectedProfile", selectedProfile);

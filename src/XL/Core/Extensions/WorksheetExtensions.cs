@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using XL.Core.Interfaces;
-using XL.Interop4Excel.Core;
 using XlCutCopyMode = Microsoft.Office.Interop.Excel.XlCutCopyMode;
 using XlFindLookIn = Microsoft.Office.Interop.Excel.XlFindLookIn;
 using XlHAlign = Microsoft.Office.Interop.Excel.XlHAlign;

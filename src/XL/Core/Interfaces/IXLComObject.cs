@@ -1,5 +1,4 @@
 using System;
-using XL.Core.Wrappers;
 
 namespace XL.Core.Interfaces
 {

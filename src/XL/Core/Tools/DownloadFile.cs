@@ -1,4 +1,4 @@
-namespace DRADELIN.Core.Tools {
+namespace XL.Core.Tools {
     /// <summary>
     /// 记录一个需要被下载的文件的下载信息
     /// </summary>

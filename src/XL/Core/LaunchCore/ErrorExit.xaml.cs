@@ -1,12 +1,11 @@
 using System.Windows;
 using System.Windows.Media;
-using DRADELIN.Core.Launcher;
 
-namespace DRADELIN.Core.LaunchCore {
+namespace XL.Core.LaunchCore {
     /// <summary>
     /// ErrorExit.xaml 的交互逻辑
     /// </summary>
-    public partial class ErrorExit : Window {
+    public partial class ErrorExit : System.Windows.Window {
         public ErrorExit() {
             InitializeComponent();
             WindowStartupLocation = WindowStartupLocation.CenterOwner;

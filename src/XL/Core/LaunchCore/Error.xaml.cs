@@ -4,11 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 
-namespace DRADELIN.Core.LaunchCore {
+namespace XL.Core.LaunchCore {
     /// <summary>
     /// Error.xaml 的交互逻辑
     /// </summary>
-    public partial class Error : Window {
+    public partial class Error : System.Windows.Window {
         /// <summary>
         /// Fill this before showing the window. It is read only once, on Loaded, so exceptions
         /// added later are not shown.

@@ -11,11 +11,8 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
 using System.Windows.Documents;
-using DRADELIN.Core.LaunchCore;
-using DRADELIN.Core.Launcher;
-using DRADELIN.Core.Net;
 
-namespace DRADELIN.Core.Tools {
+namespace XL.Core.Tools {
     /// <summary>
     /// 后期添加的实用工具类
     /// </summary>
@@ -27,7 +24,7 @@ namespace DRADELIN.Core.Tools {
         /// <param name="zips">压缩包资源</param>
         public static void ZipExtract(List<string> zips) {
             // 创建natvies
-            string nativesPath = string.Format(LaunchInfo.Game.GamePath + "\\versions\\{0}\\{0}-natives", LaunchInfo.Game.Selected_Version);
+            string nativesPath = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\versions\\{0}\\{0}-natives", Launcher.LaunchInfo.Game.Selected_Version);
             // If the natives folder exists, only its contents are cleared and the folder stays.
             // Otherwise it is created. Either way, extraction starts into an empty folder.
             if (Directory.Exists(nativesPath))

@@ -1,9 +1,8 @@
-using DRADELIN.Core.Launcher;
 using Newtonsoft.Json.Linq;
 using System.IO;
 using System.Text;
 
-namespace DRADELIN.Core.LaunchCore {
+namespace XL.Core.LaunchCore {
 
     /// <summary>
     /// Reads a version JSON and flattens it into libraries, launch arguments, asset info and the
@@ -33,7 +32,7 @@ namespace DRADELIN.Core.LaunchCore {
                 InheritsFrom = true;
                 // Id, type and assets come from the parent. Main class and the first libraries
                 // come from the child.
-                JObject jsonSS = JObject.Parse(File.ReadAllText(string.Format(LaunchInfo.Game.GamePath + @"\versions\{0}\{1}.json", (string)jsonObj["inheritsFrom"], (string)jsonObj["inheritsFrom"])));
+                JObject jsonSS = JObject.Parse(File.ReadAllText(string.Format(Launcher.LaunchInfo.Game.GamePath + @"\versions\{0}\{1}.json", (string)jsonObj["inheritsFrom"], (string)jsonObj["inheritsFrom"])));
                 Id = (string)jsonSS["id"];
                 Type = (string)jsonSS["type"];
                 Assets = (string)jsonSS["assets"];
