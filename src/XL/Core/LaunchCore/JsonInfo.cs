@@ -55,10 +55,9 @@ namespace XL.Core.LaunchCore {
                         download.Add("artifact", forge);
                         jsonOb.Add("downloads", download);
                     } else {
-                        JObject jsonR = (JObject)jsonOb["downloads"];
-                        // The url key is looked up directly under downloads. When it is missing or
-                        // empty, downloads is replaced by an artifact holding only the built url,
-                        // or nothing.
+                        JObject jsonR = (JObject)jsonOb["downloads"]["artifact"] ?? new JObject();
+                        // When the artifact has no url or an empty one, downloads is replaced by an
+                        // artifact holding only the built url, or nothing.
                         if (!jsonR.ContainsKey("url") || jsonR["url"].ToString().Length == 0) {
                             JObject rr = new JObject();
                             string url = null;
