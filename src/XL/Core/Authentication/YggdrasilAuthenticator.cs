@@ -52,11 +52,16 @@ namespace XL.Core.Authentication
         }
 
         /// <summary>
+        /// 验证服务器地址
+        /// </summary>
+        public static string AuthServer { get; set; } = "https://authserver.mojang.com";
+
+        /// <summary>
         /// 验证
         /// </summary>
         public void Authenticate()
         {
-            string Server = "https://authserver.mojang.com";
+            string Server = AuthServer;
             string PostJson = null;
             if (this.Authentication == Authentication.Authenticate)
             {
@@ -183,9 +188,9 @@ namespace XL.Core.Authentication
                 var obj = new JObject();
                 obj.Add("id", Launcher.LaunchInfo.Player.UUID);
                 obj.Add("name", DisplayName);
-                // The refresh response is given a profile made from the current UUID and the name
-                // passed in. Add throws if the server already returned selectedProfile.
-                this.Result.Add("selectedProfile", obj);
+                // A refresh response without a profile is given one made from the current UUID and
+                // the name passed in; the profile the server returns is kept.
+                if (!this.Result.ContainsKey("selectedProfile")) this.Result.Add("selectedProfile", obj);
                 if (!this.Result.ContainsKey("error"))
                 {
                     DisplayName_p = (string)Result["selectedProfile"]["name"];

@@ -19,6 +19,21 @@ namespace XL.Core.Tools {
     public class SomethingUseful {
 
         /// <summary>
+        /// 官方版本列表地址
+        /// </summary>
+        public static string MojangHost { get; set; } = "https://launchermeta.mojang.com/";
+
+        /// <summary>
+        /// BMCLAPI镜像地址
+        /// </summary>
+        public static string BMCPAPIHost { get; set; } = "https://bmclapi2.bangbang93.com/";
+
+        /// <summary>
+        /// MCBBS镜像地址
+        /// </summary>
+        public static string McbbsHost { get; set; } = "https://download.mcbbs.net/";
+
+        /// <summary>
         /// 解压并保存至缓存目录
         /// </summary>
         /// <param name="zips">压缩包资源</param>
@@ -88,11 +103,11 @@ namespace XL.Core.Tools {
                 string str = "";
                 WebClient web = new WebClient();
                 if (api == DownloadSource.BMCPAPI) {
-                    str = web.DownloadString("https://bmclapi2.bangbang93.com/mc/game/version_manifest.json");
+                    str = web.DownloadString(BMCPAPIHost + "mc/game/version_manifest.json");
                 } else if (api == DownloadSource.Mcbbs) {
-                    str = web.DownloadString("https://download.mcbbs.net/mc/game/version_manifest.json");
+                    str = web.DownloadString(McbbsHost + "mc/game/version_manifest.json");
                 } else {
-                    str = web.DownloadString("https://launchermeta.mojang.com/mc/game/version_manifest.json");
+                    str = web.DownloadString(MojangHost + "mc/game/version_manifest.json");
                 }
                 List<string> list = new List<string>();
                 JObject jsonObject = JObject.Parse(str);
@@ -168,11 +183,11 @@ namespace XL.Core.Tools {
             WebClient web = new WebClient();
             string str;
             if (api == DownloadSource.BMCPAPI) {
-                str = web.DownloadString("https://bmclapi2.bangbang93.com/mc/game/version_manifest.json");
+                str = web.DownloadString(BMCPAPIHost + "mc/game/version_manifest.json");
             } else if (api == DownloadSource.Mcbbs) {
-                str = web.DownloadString("https://download.mcbbs.net/mc/game/version_manifest.json");
+                str = web.DownloadString(McbbsHost + "mc/game/version_manifest.json");
             } else {
-                str = web.DownloadString("https://launchermeta.mojang.com/mc/game/version_manifest.json");
+                str = web.DownloadString(MojangHost + "mc/game/version_manifest.json");
             }
             JObject jsonObject = JObject.Parse(str);
             JArray versions = JArray.Parse(jsonObject["versions"].ToString());
@@ -195,9 +210,9 @@ namespace XL.Core.Tools {
             // The manifest urls point at the default host. For mirrors the host prefix is swapped
             // so the returned links use the mirror too.
             if (api == DownloadSource.BMCPAPI) {
-                returns = returns.Replace("https://launchermeta.mojang.com/", "https://bmclapi2.bangbang93.com/");
+                returns = returns.Replace("https://launchermeta.mojang.com/", BMCPAPIHost);
             } else if (api == DownloadSource.Mcbbs) {
-                returns = returns.Replace("https://launchermeta.mojang.com/", "https://download.mcbbs.net/");
+                returns = returns.Replace("https://launchermeta.mojang.com/", McbbsHost);
             }
             return returns;
         }
@@ -228,7 +243,7 @@ namespace XL.Core.Tools {
             try {
                 // {??} is the kind-specific path segment. For any other kind it stays in the url,
                 // and any failure below returns an empty list.
-                string url = "https://download.mcbbs.net/{kind}{??}{version}";
+                string url = McbbsHost + "{kind}{??}{version}";
                 url = url.Replace("{kind}", kind).Replace("{version}", version);
                 if (kind == "forge") {
                     url = url.Replace("{??}", @"/minecraft/");
