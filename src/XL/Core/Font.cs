@@ -50,9 +50,9 @@ namespace XL.Core
                 using (var behavior = new XLGeneric(this.ComObject.Underline, this))
                 {
                     var value = behavior.AsTypeOf<object>();
-                    // Excel reports Underline as an XlUnderlineStyle number, so this check is true
-                    // only when the value unboxes as a bool.
-                    return value != null && !DBNull.Value.Equals(value) && (value as bool?) == true;
+                    // Excel reports Underline as an XlUnderlineStyle number; any style but none
+                    // counts.
+                    return value != null && !DBNull.Value.Equals(value) && Convert.ToInt32(value) != (int)XlUnderlineStyle.xlUnderlineStyleNone;
                 }
             }
         }

@@ -108,9 +108,8 @@ namespace XL.Core
 
                 using (var behavior = new XLGeneric(this.ComObject.MergeCells, this))
                 {
-                    // DBNull marks a range that is partly merged; note that a non-null false value
-                    // still counts as merged.
-                    return !behavior.IsNull && !DBNull.Value.Equals(behavior.AsTypeOf<object>());
+                    // DBNull marks a range that is partly merged, and false one that is not merged.
+                    return behavior.IsTypeOf<bool>() && behavior.AsTypeOf<bool>();
                 }
             }
         }

@@ -63,7 +63,7 @@ namespace XL.Core
                         {
                             matrix[0, i++] = (T)cell;
                         }
-                    return new DNMatrix<T>(matrix);
+                    return new Matrix<T>(matrix);
                 }
             }
             return null;

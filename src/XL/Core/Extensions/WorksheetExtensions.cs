@@ -77,8 +77,8 @@ namespace XL.Core.Extensions
             {
                 // A Range result, such as one from a name or a cell reference, is unwrapped to its
                 // value. Any other result, such as a number, string or error code from a formula,
-                // is returned as it is. A null or empty wrapper gives null.
-                return (ret == null || ret.IsNull) ? null
+                // is returned as it is. A null wrapper gives null.
+                return ret == null ? null
                     : ret.IsTypeOf<Microsoft.Office.Interop.Excel.Range>()
                         ? ret.AsTypeOf<Microsoft.Office.Interop.Excel.Range>()
                             .get_Value() : ret.AsTypeOf<dynamic>();
@@ -509,19 +509,19 @@ namespace XL.Core.Extensions
         public static Range GetMergedArea(this Worksheet worksheet,
             CellAddress cell, out int rowCount, out int columnCount)
         {
-            // A single-cell range is built from the cell itself. The counts below therefore
-            // describe that cell, not the merged area, and both are normally 1.
+            // A single-cell range is built from the cell itself. The counts below describe its
+            // merged area.
             using (var range = worksheet.GetRange(cell, cell))
             {
                 if (range != null)
                 {
-                    using (var rows = range.Rows)
-                        rowCount = rows?.Count ?? 0;
-                    using (var columns = range.Columns)
-                        columnCount = columns?.Count ?? 0;
                     // MergeArea is returned undisposed while the source range is disposed, so the
                     // caller owns the result. For an unmerged cell it is the cell itself.
                     Range ret = range.MergeArea;
+                    using (var rows = ret?.Rows)
+                        rowCount = rows?.Count ?? 0;
+                    using (var columns = ret?.Columns)
+                        columnCount = columns?.Count ?? 0;
                     return ret != null && !ret.IsNull ? ret
                         : null;
                 }
@@ -1158,19 +1158,20 @@ namespace XL.Core.Extensions
                             // ends it.
                             while (true)
                             {
-                                // Each next result is disposed when its using block ends, even
-                                // though it is kept as current for the following FindNext call.
-                                // The search then continues from a disposed wrapper; only the
-                                // first match is held open until the loop finishes.
-                                using (var next = range.FindNext(current))
+                                // Each match is kept open until the following FindNext has
+                                // searched on from it; the first match is held until the loop
+                                // finishes.
+                                var next = range.FindNext(current);
+                                if (current != found) current.Dispose();
+                                if (next == null || 
+                                    next.Address.ToString() == 
+                                        found.Address.ToString())
                                 {
-                                    if (next == null || 
-                                        next.Address.ToString() == 
-                                            found.Address.ToString())
-                                        break;
-                                    addresses.Add(next.Address);
-                                    current = next;
+                                    next?.Dispose();
+                                    break;
                                 }
+                                addresses.Add(next.Address);
+                                current = next;
                             }
                         }
                     }
