@@ -128,13 +128,11 @@ namespace StandIn
         {
             string accessToken = NewToken();
             _sessions[accessToken] = new Session(clientToken, account);
-            var profile = new JObject { ["id"] = account.Id, ["name"] = account.Name };
             return (200, Json(new JObject
             {
                 ["accessToken"] = accessToken,
                 ["clientToken"] = clientToken,
-                ["selectedProfile"] = profile,
-                ["availableProfiles"] = new JArray(profile.DeepClone())
+                ["selectedProfile"] = new JObject { ["id"] = account.Id, ["name"] = account.Name }
             }));
         }
 
