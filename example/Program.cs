@@ -24,7 +24,7 @@ info.Checker();
 // What Launcher's constructor sets.
 Launcher.LaunchInfo = info;
 Launcher.Settings = new XMCLSettings();
-Launcher.JsonInfo = new JsonInfo(string.Format(info.Game.GamePath + "\\versions\\{0}\\{1}.json", args[1], args[1]));
+Launcher.JsonInfo = new JsonInfo(info.Game.GamePath + string.Format("\\versions\\{0}\\{1}.json", args[1], args[1]));
 
 // LauncherWindow downloads the asset index first; without it the asset objects can't be listed.
 string assetIndex = info.Game.GamePath + "\\assets\\indexes\\" + Launcher.JsonInfo.Assets + ".json";

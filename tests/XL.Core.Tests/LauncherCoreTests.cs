@@ -137,9 +137,10 @@ namespace XL.Core.Tests
                 Lib("a", "1.0"), Lib("a", "2.0"),
                 Lib("b", "1.0-beta"), Lib("b", "1.0"),
                 Lib("c", "3.0"), Lib("c", "3.0-pre"),
-                Lib("d", "1.5"), Lib("d", "1.5") }.ToList());
+                Lib("d", "1.5"), Lib("d", "1.5"),
+                Lib("e", "1.0"), Lib("e", "2.0"), Lib("e", "3.0") }.ToList());
 
-            Assert.Equal(new[] { "a 2.0", "b 1.0", "c 3.0", "d 1.5", "d 1.5" }, kept.Select(l => l.Name + " " + l.Version));
+            Assert.Equal(new[] { "a 2.0", "b 1.0", "c 3.0", "d 1.5", "d 1.5", "e 3.0" }, kept.Select(l => l.Name + " " + l.Version));
         }
 
         [Fact]
@@ -193,6 +194,7 @@ namespace XL.Core.Tests
         public void OfflineSignInDerivesTheIdFromTheName()
         {
             var steve = new OfflineAuthenticator("Steve");
+            var alex = new OfflineAuthenticator("Alex");
             steve.Authenticate();
             string id = steve.UUID_p;
             Assert.Equal(SomethingUseful.ToGuid("Steve").ToString("N"), id);
@@ -200,9 +202,10 @@ namespace XL.Core.Tests
             Assert.Equal(("Steve", "Legacy"), (steve.DisplayName_p, steve.GetUserType()));
             Assert.Equal(id, (string)steve.GetResult()["selectedProfile"]["id"]);
 
-            var alex = new OfflineAuthenticator("Alex");
+            // Each authenticator signs in its own player and keeps its own result.
             alex.Authenticate();
             Assert.NotEqual(id, alex.UUID_p);
+            Assert.Equal("Steve", (string)steve.GetResult()["selectedProfile"]["name"]);
             var again = new OfflineAuthenticator("Steve");
             again.Authenticate();
             Assert.Equal(id, again.UUID_p);

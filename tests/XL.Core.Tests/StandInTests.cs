@@ -17,7 +17,7 @@ namespace XL.Core.Tests
 
         public StandInTests()
         {
-            _server = new StandInServer(_files, new[] { ("steve@example.com", "secret", "Steve") });
+            _server = new StandInServer(_files, new[] { ("steve@example.com", "secret", "Steve"), ("jörg@example.com", "schlüssel", "Jörg") });
             YggdrasilAuthenticator.AuthServer = _server.Address.TrimEnd('/');
             SomethingUseful.MojangHost = _server.Address + "mojang/";
             SomethingUseful.BMCPAPIHost = _server.Address + "bmclapi/";
@@ -64,6 +64,10 @@ namespace XL.Core.Tests
             Assert.Equal("ForbiddenOperationException", (string)wrong.GetResult()["error"]);
             Assert.Equal("Legacy", wrong.GetUserType());
             Assert.Null(wrong.AccessToken_p);
+
+            var umlaut = new YggdrasilAuthenticator("jörg@example.com", "schlüssel");
+            umlaut.Authenticate();
+            Assert.Equal(("Mojang", "Jörg"), (umlaut.GetUserType(), umlaut.DisplayName_p));
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace XL.Core
             {
                 launchInfo.Checker();
                 // Example: GamePath C:\g with version 1.12 reads C:\g\versions\1.12\1.12.json.
-                JsonInfo = new LaunchCore.JsonInfo(String.Format(LaunchInfo.Game.GamePath + "\\versions\\{0}" + "\\{1}.json", LaunchInfo.Game.Selected_Version, LaunchInfo.Game.Selected_Version));
+                JsonInfo = new LaunchCore.JsonInfo(LaunchInfo.Game.GamePath + String.Format("\\versions\\{0}" + "\\{1}.json", LaunchInfo.Game.Selected_Version, LaunchInfo.Game.Selected_Version));
             }
             catch (Exception e)
             {
@@ -53,7 +53,7 @@ namespace XL.Core
             try
             {
                 launchInfo.Checker();
-                JsonInfo = new LaunchCore.JsonInfo(String.Format(LaunchInfo.Game.GamePath + "\\versions\\{0}" + "\\{1}.json", LaunchInfo.Game.Selected_Version, LaunchInfo.Game.Selected_Version));
+                JsonInfo = new LaunchCore.JsonInfo(LaunchInfo.Game.GamePath + String.Format("\\versions\\{0}" + "\\{1}.json", LaunchInfo.Game.Selected_Version, LaunchInfo.Game.Selected_Version));
             }
             catch (Exception e)
             {

@@ -44,8 +44,15 @@ namespace XL.Core
         /// Checked just before Process.Start.
         /// </summary>
         public bool CanStart = true;
+        /// <summary>
+        /// The last failed download. The sign-in step throws it, so the error window shows it and
+        /// Java is not started.
+        /// </summary>
+        private Exception downloadError;
         public LauncherWindow()
         {
+            // Cancel reads Launcher.process, so a new launch starts without the previous one's.
+            Launcher.process = null;
             InitializeComponent();
             this.ShowActivated = true;
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -73,8 +80,8 @@ namespace XL.Core
                 //主版本的资源json文件
                 var assetsName = Launcher.JsonInfo.Assets;
                 // Example: assets name 1.12 gives GamePath\assets\indexes\1.12.json.
-                var assetsIndex = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\assets\\indexes\\{0}.json", assetsName);
-                var assetsIndexes = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\assets\\indexes\\");
+                var assetsIndex = Launcher.LaunchInfo.Game.GamePath + string.Format("\\assets\\indexes\\{0}.json", assetsName);
+                var assetsIndexes = Launcher.LaunchInfo.Game.GamePath + string.Format("\\assets\\indexes\\");
                 var url = "";
                 if (Launcher.Settings.DownloadSource == DownloadSource.BMCPAPI)
                 {
@@ -174,14 +181,16 @@ namespace XL.Core
                         this.StackPanel.Children.Add(grid);
                     }));
 
-                    // A failing download only logs to the console and removes its row, so WhenAll
-                    // still completes normally.
+                    // A failing download logs to the console, removes its row and is kept in
+                    // downloadError, so WhenAll still completes normally.
                     DownloadFile(downloadFile.Url, downloadFile.Path,progressBar, label,grid, downloadFile.Name);
                 }));
 
             }
 
             await Task.WhenAll(tasks.ToArray());
+            // Cancel closed the window during the downloads: no sign-in, natives or Java.
+            if (!CanStart) return;
 
             // Reached after all downloads. Removes the checking row and moves the spinner to the
             // sign-in step.
@@ -195,10 +204,11 @@ namespace XL.Core
             //用户参数
             try
             {
-                // Any exception from sign-in or extraction clears CanStart and shows the error
-                // window, so Java is not started.
+                // A failed download, or any exception from sign-in or extraction, clears CanStart
+                // and shows the error window, so Java is not started.
                 await Task.Run(() =>
                 {
+                    if (downloadError != null) throw downloadError;
                     UserArguments();
                     this.Dispatcher.Invoke(new Action(() =>
                     {
@@ -282,12 +292,12 @@ namespace XL.Core
 
         private void Process_ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
-            output.Add(e.Data);
+            lock (output) output.Add(e.Data);
         }
 
         private void Process_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            output.Add(e.Data);
+            lock (output) output.Add(e.Data);
         }
 
         //下载文件
@@ -368,6 +378,7 @@ namespace XL.Core
                     this.StackPanel.Children.Remove(grid);
                 }));
                 Console.WriteLine(ex.Message);
+                downloadError = ex;
                 req.Abort();
             }
         }
@@ -385,9 +396,9 @@ namespace XL.Core
             {
                 if (!Launcher.process.HasExited)
                 {
-                    Launcher.process.Kill();
                     // Marks a user-requested stop so Process_Exited shows no error.
                     kill = true;
+                    Launcher.process.Kill();
                 }
             }
 
@@ -400,20 +411,22 @@ namespace XL.Core
         /// </summary>
         public void Process_Exited(Object sender, EventArgs e)
         {
+            // The process that exited, even when a later launch has replaced Launcher.process.
+            var process = (Process)sender;
             if (!kill)
             {
-                if (Launcher.process.ExitCode != 0)
+                if (process.ExitCode != 0)
                 {
                     this.Dispatcher.BeginInvoke(new Action(()=> 
                     {
                         LaunchCore.ErrorExit errorExit = new LaunchCore.ErrorExit();
                         errorExit.Owner = this.Owner;
-                        errorExit.Args = output.ToArray();
+                        lock (output) errorExit.Args = output.ToArray();
                         errorExit.Show();
                     }), null);
                 }
             }
-            Launcher.process.Dispose();
+            process.Dispose();
         }
         #endregion
 

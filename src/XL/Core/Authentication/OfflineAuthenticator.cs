@@ -41,7 +41,7 @@ namespace XL.Core.Authentication
         /// <summary>
         /// 玩家的名字
         /// </summary>
-        private static string DisplayName { get; set; }
+        private string DisplayName { get; set; }
         /// <summary>
         /// 玩家名字
         /// </summary>
@@ -57,7 +57,7 @@ namespace XL.Core.Authentication
         /// <summary>
         /// 验证结果
         /// </summary>
-        private static JObject Result { get; set; }
+        private JObject Result { get; set; }
 
         /// <summary>
         /// 获取验证的结果

@@ -129,7 +129,7 @@ namespace XL.Core.Authentication
             httpWebRequest.Accept = "Application/json";
 
             //发送Post数据
-            byte[] data_by = Encoding.ASCII.GetBytes(PostJson);
+            byte[] data_by = Encoding.UTF8.GetBytes(PostJson);
             Stream stream = httpWebRequest.GetRequestStream();
             stream.Write(data_by, 0, data_by.Length);
             stream.Close();
@@ -140,12 +140,14 @@ namespace XL.Core.Authentication
             {
                 result = (HttpWebResponse)httpWebRequest.GetResponse();
             }
-            catch (WebException ex)
+            catch (WebException ex) when (ex.Response != null)
             {
                 // Error status codes still carry a JSON body, so the response is taken from the
-                // exception. With no response, result is null.
+                // exception. A failure with no response is thrown as it is.
                 result = (HttpWebResponse)ex.Response;
             }
+            // Disposing the response releases its connection when the method returns.
+            using HttpWebResponse response = result;
 
             if (this.Authentication == Authentication.Authenticate)
             {
@@ -187,9 +189,9 @@ namespace XL.Core.Authentication
                 this.Result = JObject.Parse(new StreamReader(result.GetResponseStream()).ReadToEnd());
                 var obj = new JObject();
                 obj.Add("id", Launcher.LaunchInfo.Player.UUID);
-                obj.Add("name", DisplayName);
-                // A refresh response without a profile is given one made from the current UUID and
-                // the name passed in; the profile the server returns is kept.
+                obj.Add("name", Launcher.LaunchInfo.Player.Name);
+                // A refresh response without a profile is given one made from the current player's
+                // UUID and name; the profile the server returns is kept.
                 if (!this.Result.ContainsKey("selectedProfile")) this.Result.Add("selectedProfile", obj);
                 if (!this.Result.ContainsKey("error"))
                 {

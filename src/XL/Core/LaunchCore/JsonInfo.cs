@@ -32,7 +32,7 @@ namespace XL.Core.LaunchCore {
                 InheritsFrom = true;
                 // Id, type and assets come from the parent. Main class and the first libraries
                 // come from the child.
-                JObject jsonSS = JObject.Parse(File.ReadAllText(string.Format(Launcher.LaunchInfo.Game.GamePath + @"\versions\{0}\{1}.json", (string)jsonObj["inheritsFrom"], (string)jsonObj["inheritsFrom"])));
+                JObject jsonSS = JObject.Parse(File.ReadAllText(Launcher.LaunchInfo.Game.GamePath + string.Format(@"\versions\{0}\{1}.json", (string)jsonObj["inheritsFrom"], (string)jsonObj["inheritsFrom"])));
                 Id = (string)jsonSS["id"];
                 Type = (string)jsonSS["type"];
                 Assets = (string)jsonSS["assets"];

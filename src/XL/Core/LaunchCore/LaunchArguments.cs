@@ -26,7 +26,7 @@ namespace XL.Core.LaunchCore
             ArgumentsBuilder.Append(" " + Launcher.LaunchInfo.Java.MoreValue + " ");
             //添加Json里的Arguments
             Launcher.JsonInfo.Arguments.JVM = Launcher.JsonInfo.Arguments.JVM
-                .Replace("${natives_directory}", string.Format(Launcher.LaunchInfo.Game.GamePath + "\\versions\\{0}\\{1}-natives", Launcher.LaunchInfo.Game.Selected_Version, Launcher.LaunchInfo.Game.Selected_Version))
+                .Replace("${natives_directory}", Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{1}-natives", Launcher.LaunchInfo.Game.Selected_Version, Launcher.LaunchInfo.Game.Selected_Version))
                 .Replace("${launcher_name}", "XMCL.Core")
                 .Replace("${launcher_version}", "3")
                 .Replace("${classpath}", "");
@@ -53,12 +53,12 @@ namespace XL.Core.LaunchCore
                 // Non-native jars are joined with ';', the Windows classpath separator. Example:
                 // path "org\lwjgl", name "lwjgl", version "3.2.2" gives
                 // libraries\org\lwjgl\lwjgl\3.2.2\lwjgl-3.2.2.jar.
-                if (!library.IsNatives) ArgumentsBuilder.Append(string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\{3}-{4}.jar", library.Path, library.Name, library.Version, library.Name, library.Version) + ";");
+                if (!library.IsNatives) ArgumentsBuilder.Append(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}.jar", library.Path, library.Name, library.Version, library.Name, library.Version) + ";");
                 else
                 {
                     string LibraryUrl;
-                    if (library.OperatingSystem != null) LibraryUrl = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", library.Path, library.Name, library.Version, library.Name, library.Version, library.OperatingSystem);
-                    else LibraryUrl = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", library.Path, library.Name, library.Version, library.Name, library.Version);
+                    if (library.OperatingSystem != null) LibraryUrl = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", library.Path, library.Name, library.Version, library.Name, library.Version, library.OperatingSystem);
+                    else LibraryUrl = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", library.Path, library.Name, library.Version, library.Name, library.Version);
 
                     // Native jars never go on the classpath; they are only collected in natives.
                     Launcher.JsonInfo.natives.Add(LibraryUrl);
@@ -66,8 +66,8 @@ namespace XL.Core.LaunchCore
             }
 
             //添加主类的Jar
-            if (Launcher.JsonInfo.InheritsFrom) ArgumentsBuilder.Append(string.Format(Launcher.LaunchInfo.Game.GamePath + "\\versions\\{0}\\{1}.jar", Launcher.JsonInfo.Id, Launcher.JsonInfo.Id) + " ");
-            else ArgumentsBuilder.Append(string.Format(Launcher.LaunchInfo.Game.GamePath + "\\versions\\{0}\\{1}.jar", Launcher.LaunchInfo.Game.Selected_Version, Launcher.LaunchInfo.Game.Selected_Version) + " ");
+            if (Launcher.JsonInfo.InheritsFrom) ArgumentsBuilder.Append(Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{1}.jar", Launcher.JsonInfo.Id, Launcher.JsonInfo.Id) + " ");
+            else ArgumentsBuilder.Append(Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{1}.jar", Launcher.LaunchInfo.Game.Selected_Version, Launcher.LaunchInfo.Game.Selected_Version) + " ");
 
             ArgumentsBuilder.Append(Launcher.JsonInfo.MainClass);
 
@@ -109,22 +109,23 @@ namespace XL.Core.LaunchCore
                             {
                                 // A version containing any letter is dropped in favour of its
                                 // partner. If both contain letters, the earlier one is removed.
+                                // The entry that moves into slot i is then compared from the start.
                                 strings.Remove(str1);
-                                continue;
+                                i--;
+                                break;
                             }
                             if (Regex.IsMatch(str2.Version, "[a-zA-Z]"))
                             {
+                                // The entry that moves into slot j is compared next.
                                 strings.Remove(str2);
+                                j--;
                                 continue;
                             }
-                            // Both versions must parse as System.Version here. Equal versions keep
-                            // both entries.
-                            Version version1 = new Version(str1.Version);
-                            Version version2 = new Version(str2.Version);
-                            // Removing items during the scan shifts the later indexes, so the
-                            // loops do not visit every pair.
-                            if (version2 > version1) strings.Remove(str1);
-                            if (version2 < version1) strings.Remove(str2);
+                            // Equal versions, and versions that don't parse as System.Version,
+                            // keep both entries.
+                            if (!Version.TryParse(str1.Version, out Version version1) || !Version.TryParse(str2.Version, out Version version2)) continue;
+                            if (version2 > version1) { strings.Remove(str1); i--; break; }
+                            if (version2 < version1) { strings.Remove(str2); j--; }
                         }
                     }
                 }

@@ -41,7 +41,7 @@ namespace XL.Core.LaunchCore
             if (Launcher.JsonInfo.InheritsFrom)
             {
                 //验证主Json
-                string JarPath = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\versions\\{0}\\{1}.jar", Launcher.JsonInfo.Id, Launcher.JsonInfo.Id);
+                string JarPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{1}.jar", Launcher.JsonInfo.Id, Launcher.JsonInfo.Id);
                 DownloadFile DownloadFile1 = new DownloadFile();
                 DownloadFile1.Name = Launcher.JsonInfo.Id + ".jar";
                 DownloadFile1.Path = JarPath;
@@ -58,7 +58,7 @@ namespace XL.Core.LaunchCore
             else
             {
                 //验证主Json
-                string JarPath = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\versions\\{0}\\{1}.jar", Launcher.LaunchInfo.Game.Selected_Version, Launcher.LaunchInfo.Game.Selected_Version);
+                string JarPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{1}.jar", Launcher.LaunchInfo.Game.Selected_Version, Launcher.LaunchInfo.Game.Selected_Version);
                 DownloadFile DownloadFile1 = new DownloadFile();
                 DownloadFile1.Name = Launcher.JsonInfo.Id + ".jar";
                 DownloadFile1.Path = JarPath;
@@ -73,7 +73,7 @@ namespace XL.Core.LaunchCore
             if (Launcher.LaunchInfo.Game.ComplementaryResources)
             {
                 //验证资源
-                string json = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\assets\\indexes\\{0}.json", Launcher.JsonInfo.Assets);
+                string json = Launcher.LaunchInfo.Game.GamePath + string.Format("\\assets\\indexes\\{0}.json", Launcher.JsonInfo.Assets);
                 // The asset index file is read from disk and must already exist when
                 // ComplementaryResources is set.
                 var jobj1 = JObject.Parse(File.ReadAllText(json))["objects"];
@@ -105,14 +105,14 @@ namespace XL.Core.LaunchCore
             foreach (Library Plugin in plugins)
             {
                 string LibraryPath;
-                if (!Plugin.IsNatives) LibraryPath = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\{3}-{4}.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version);
+                if (!Plugin.IsNatives) LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version);
                 else
                 {
-                    if (Plugin.OperatingSystem != null) LibraryPath = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version, Plugin.OperatingSystem);
-                    else LibraryPath = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version);
+                    if (Plugin.OperatingSystem != null) LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version, Plugin.OperatingSystem);
+                    else LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version);
                 }
                 // The library folder is created ahead of time so the downloader can write into it.
-                if (!Directory.Exists(string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\", Plugin.Path, Plugin.Name, Plugin.Version))) Directory.CreateDirectory(string.Format(Launcher.LaunchInfo.Game.GamePath + "\\libraries\\{0}\\{1}\\{2}\\", Plugin.Path, Plugin.Name, Plugin.Version));
+                if (!Directory.Exists(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\", Plugin.Path, Plugin.Name, Plugin.Version))) Directory.CreateDirectory(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\", Plugin.Path, Plugin.Name, Plugin.Version));
                 if (File.Exists(LibraryPath))
                 {
                     // A Size of 0 means the size was unknown, so an existing file is accepted as

@@ -24,8 +24,8 @@ namespace XL.Core.Tools
             long totalMemory = 0;
             try
             {
-                System.Management.ManagementClass mgrClass = new System.Management.ManagementClass("Win32_PhysicalMemory");
-                System.Management.ManagementObjectCollection objCol = mgrClass.GetInstances();
+                using System.Management.ManagementClass mgrClass = new System.Management.ManagementClass("Win32_PhysicalMemory");
+                using System.Management.ManagementObjectCollection objCol = mgrClass.GetInstances();
                 foreach (System.Management.ManagementObject item in objCol)
                 {
                     totalMemory += long.Parse(item.Properties["Capacity"].Value.ToString());
@@ -55,8 +55,8 @@ namespace XL.Core.Tools
             long availablebytes = 0;
             try
             {
-                System.Management.ManagementClass mos = new System.Management.ManagementClass("Win32_PerfFormattedData_PerfOS_Memory");
-                System.Management.ManagementObjectCollection moc = mos.GetInstances();
+                using System.Management.ManagementClass mos = new System.Management.ManagementClass("Win32_PerfFormattedData_PerfOS_Memory");
+                using System.Management.ManagementObjectCollection moc = mos.GetInstances();
                 foreach (System.Management.ManagementObject mo in moc)
                 {
                     availablebytes += long.Parse(mo.Properties["AvailableBytes"].Value.ToString());
@@ -81,8 +81,8 @@ namespace XL.Core.Tools
             long availablebytes = 0;
             try
             {
-                System.Management.ManagementClass mos = new System.Management.ManagementClass("Win32_PerfFormattedData_PerfOS_Memory");
-                System.Management.ManagementObjectCollection moc = mos.GetInstances();
+                using System.Management.ManagementClass mos = new System.Management.ManagementClass("Win32_PerfFormattedData_PerfOS_Memory");
+                using System.Management.ManagementObjectCollection moc = mos.GetInstances();
                 foreach (System.Management.ManagementObject mo in moc)
                 {
                     availablebytes += long.Parse(mo.Properties["AvailableBytes"].Value.ToString());

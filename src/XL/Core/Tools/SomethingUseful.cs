@@ -39,7 +39,7 @@ namespace XL.Core.Tools {
         /// <param name="zips">压缩包资源</param>
         public static void ZipExtract(List<string> zips) {
             // 创建natvies
-            string nativesPath = string.Format(Launcher.LaunchInfo.Game.GamePath + "\\versions\\{0}\\{0}-natives", Launcher.LaunchInfo.Game.Selected_Version);
+            string nativesPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{0}-natives", Launcher.LaunchInfo.Game.Selected_Version);
             // If the natives folder exists, only its contents are cleared and the folder stays.
             // Otherwise it is created. Either way, extraction starts into an empty folder.
             if (Directory.Exists(nativesPath))
