@@ -281,11 +281,13 @@ namespace XL.Core
                 get
                 {
                     if (ComObject == null) return null;
-                    // Every access disposes the wrapper returned by the previous access before
-                    // fetching a fresh one. A caller must not hold on to an earlier result once
+                    // Every access fetches a fresh wrapper and disposes the one returned by the
+                    // previous access; the exchange lets each wrapper be disposed once when two
+                    // threads read at once. A caller must not hold on to an earlier result once
                     // the property has been read again.
-                    _activeWindow?.Dispose();
-                    return _activeWindow = new Window(ComObject.ActiveWindow);
+                    Window value = new Window(ComObject.ActiveWindow);
+                    Interlocked.Exchange(ref _activeWindow, value)?.Dispose();
+                    return value;
                 }
             }
 
@@ -294,8 +296,9 @@ namespace XL.Core
                 get
                 {
                     if (ComObject == null) return null;
-                    _activeWorkbook?.Dispose();
-                    return _activeWorkbook = new Workbook(ComObject.ActiveWorkbook, this);
+                    Workbook value = new Workbook(ComObject.ActiveWorkbook, this);
+                    Interlocked.Exchange(ref _activeWorkbook, value)?.Dispose();
+                    return value;
                 }
             }
 
@@ -304,8 +307,9 @@ namespace XL.Core
                 get
                 {
                     if (ComObject == null) return null;
-                    _activeWorksheet?.Dispose();
-                    return _activeWorksheet = new Worksheet((object)ComObject.ActiveSheet, this);
+                    Worksheet value = new Worksheet((object)ComObject.ActiveSheet, this);
+                    Interlocked.Exchange(ref _activeWorksheet, value)?.Dispose();
+                    return value;
                 }
             }
 
@@ -314,8 +318,9 @@ namespace XL.Core
                 get
                 {
                     if (ComObject == null) return null;
-                    _activeCell?.Dispose();
-                    return _activeCell = new Range(ComObject.ActiveCell, this);
+                    Range value = new Range(ComObject.ActiveCell, this);
+                    Interlocked.Exchange(ref _activeCell, value)?.Dispose();
+                    return value;
                 }
             }
 
@@ -326,8 +331,9 @@ namespace XL.Core
                     if (ComObject == null) return null;
                     // Workbooks is not cached through the Lazy here. Each read replaces and
                     // disposes the previous collection wrapper, as the active-object getters do.
-                    _workbookCollection?.Dispose();
-                    return _workbookCollection = new Workbooks(ComObject.Workbooks, this);
+                    Workbooks value = new Workbooks(ComObject.Workbooks, this);
+                    Interlocked.Exchange(ref _workbookCollection, value)?.Dispose();
+                    return value;
                 }
             }
 
@@ -350,6 +356,9 @@ namespace XL.Core
                     Range activeCell = Interlocked.Exchange(ref _activeCell, null);
                     activeCell?.Dispose();
                 }
+                // The base releases the worksheet function wrapper, the parent and the COM
+                // reference, and marks this application disposed.
+                base.Dispose(disposing);
             }
         }
     }

@@ -269,10 +269,9 @@ namespace XL.Core
         {
             if (this.ComObject != null)
             {
-                // Writing through Value first and then copying Value2 into Formula makes Excel
-                // parse the text entries as formulas.
-                this.ComObject.Value = formulas;
-                this.ComObject.Formula = this.ComObject.Value2;
+                // Writing through Formula makes Excel parse the text entries as formulas and keep
+                // them, where Value2 would hold their results.
+                this.ComObject.Formula = formulas;
                 return true;
             }
 

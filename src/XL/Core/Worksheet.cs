@@ -136,6 +136,8 @@ namespace XL.Core
                     {
                         if (ranges.Select(x => x.Address.Address).Contains(firstFound.Address.Address))
                         {
+                            // The repeated match is not returned, so its wrapper is released here.
+                            firstFound.Dispose();
                             break;
                         }
                         ranges.Add(firstFound);

@@ -32,9 +32,9 @@ namespace XL.Core
                     return item;
                 }
 
-                // Out-of-range or negative-past-count indexes give null; the interop item is
-                // fetched with i + 1 because interop collections start at 1.
-                if (ComObject is TBase xlCollection && Count > i)
+                // Negative or out-of-range indexes give null; the interop item is fetched with
+                // i + 1 because interop collections start at 1.
+                if (ComObject is TBase xlCollection && i >= 0 && Count > i)
                 {
                     var newValue = CreateItem(xlCollection, i + 1);
                     // If another thread stored an item first, that item is disposed and the new

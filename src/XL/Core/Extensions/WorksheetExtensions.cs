@@ -35,8 +35,8 @@ namespace XL.Core.Extensions
                     dynamic xlRange = range?.AsTypeOf<dynamic>().Columns;
                     // The inner range is disposed on return, but ret is taken from it through a
                     // dynamic call and is returned to the caller. The caller owns ret and must
-                    // dispose it.
-                    Range ret = xlRange != null ? xlRange[0] : null;
+                    // dispose it. Excel's collection starts at 1, so item 1 is the first column.
+                    Range ret = xlRange != null ? xlRange[1] : null;
                     return ret != null && !ret.IsNull ? ret
                         : null;
                 }
@@ -58,7 +58,7 @@ namespace XL.Core.Extensions
                 using (var range = rows[cell.ToString()])
                 {
                     dynamic xlRange = range?.AsTypeOf<dynamic>()?.Rows;
-                    Range ret = xlRange != null ? xlRange[0] : null;
+                    Range ret = xlRange != null ? xlRange[1] : null;
                     return ret != null && !ret.IsNull ? ret
                         : null;
                 }
@@ -603,7 +603,10 @@ namespace XL.Core.Extensions
             using (var range = worksheet.GetRange(from, to))
             {
                 if (range != null && !range.IsNull)
+                {
                     range.HorizontalAlignment = alignment;
+                    return true;
+                }
             }
             return false;
         }
@@ -621,9 +624,12 @@ namespace XL.Core.Extensions
         {
             using (var range = worksheet.GetRange(from, to))
             {
-                // Despite the name, this overload writes the alignment and always returns false.
+                // Despite the name, this overload writes the alignment.
                 if (range != null && !range.IsNull)
+                {
                     range.HorizontalAlignment = alignment;
+                    return true;
+                }
             }
             return false;
         }
@@ -661,9 +667,12 @@ namespace XL.Core.Extensions
         {
             using (var range = worksheet.GetRange(from, to))
             {
-                // This writes the vertical alignment and always returns false.
+                // This writes the vertical alignment.
                 if (range != null && !range.IsNull)
+                {
                     range.VerticalAlignment = alignment;
+                    return true;
+                }
             }
             return false;
         }
