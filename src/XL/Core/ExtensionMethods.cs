@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using Application = Microsoft.Office.Interop.Excel.Application;
 
 namespace XL.Core
 {

@@ -1,12 +1,8 @@
 using System;
-using Newtonsoft.Json.Linq;
 using System.Windows;
 using System.Diagnostics;
 using XL.Core.LaunchCore;
 using XL.Core.Tools;
-using System.Windows.Media.Animation;
-using System.Windows.Controls;
-using System.Runtime.CompilerServices;
 
 namespace XL.Core
 {

@@ -1,5 +1,3 @@
-using XL.Core.Interfaces;
-
 namespace XL.Core
 {
     /// <summary>

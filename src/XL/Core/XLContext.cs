@@ -1,14 +1,8 @@
 using System;
 using System.Linq;
 
-using Microsoft.Office.Interop.Excel;
-
-using XL.Core.Interfaces;
-
 using Marshal = System.Runtime.InteropServices.Marshal;
 using Thread = System.Threading.Thread;
-
-using IXlComObject = XL.Core.Interfaces.IXLComObject;
 
 using XlApplication = Microsoft.Office.Interop.Excel.Application;
 

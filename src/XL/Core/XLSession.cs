@@ -1,8 +1,6 @@
-using Microsoft.Office.Interop.Excel;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Application = Microsoft.Office.Interop.Excel.Application;
 
 namespace XL.Core
 {

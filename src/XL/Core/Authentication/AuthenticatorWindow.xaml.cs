@@ -1,9 +1,6 @@
-using System;
 using System.Threading.Tasks;
 using System.Windows;
-using XL.Core.LaunchCore;
 using Newtonsoft.Json.Linq;
-using XL.Core.Tools;
 
 namespace XL.Core.Authentication
 {

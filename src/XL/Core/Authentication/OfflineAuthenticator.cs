@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using System;
-using XL.Core.LaunchCore;
 using XL.Core.Tools;
 
 namespace XL.Core.Authentication

@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using XL.Core.LaunchCore;
 
 namespace XL.Core.Authentication
 {

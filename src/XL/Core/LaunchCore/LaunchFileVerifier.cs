@@ -1,9 +1,7 @@
 using Newtonsoft.Json.Linq;
-using System;
 using System.Collections.Generic;
 using System.IO;
 using XL.Core.Tools;
-using XL.Core.LaunchCore;
 
 namespace XL.Core.LaunchCore
 {

@@ -1,5 +1,3 @@
-using System;
-
 namespace XL.Core.LaunchCore
 {
     public class Library

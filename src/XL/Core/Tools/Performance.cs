@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO.Compression;
 
 namespace XL.Core.Tools
 {
