@@ -163,7 +163,7 @@ namespace XL.Core
             // separators are read.
             using(var xlbuiltins = International)
             {
-                dynamic xlinternational = ((XLGeneric)xlbuiltins)?.AsTypeOf<dynamic>();
+                dynamic xlinternational = xlbuiltins?.AsTypeOf<dynamic>();
                 // The result is null when there is no COM object or the wrapper cannot be viewed
                 // as dynamic.
                 if (xlinternational == null) { return null; }
@@ -188,7 +188,7 @@ namespace XL.Core
         {
             using (var xlbuiltins = International)
             {
-                dynamic xlinternational = ((XLGeneric)xlbuiltins)?.AsTypeOf<dynamic>();
+                dynamic xlinternational = xlbuiltins?.AsTypeOf<dynamic>();
                 if (xlinternational == null) { return null; }
 
                 string xlshortdatesep = xlinternational[18];

@@ -50,7 +50,6 @@ namespace XL.Core
 
             set
             {
-                var cols = _matrix.GetLength(1);
                 var j = 1;
                 foreach (var e in value)
                 {

@@ -38,11 +38,7 @@ namespace XL.Core
 					{
 						try
 						{
-							Application temp = new Application(Marshal.GetActiveObject("Excel.Application"), null);
-							if (temp != null)
-							{
-								return temp;
-							}
+							return new Application(Marshal.GetActiveObject("Excel.Application"), null);
 						}
 						catch (Exception)
 						{
