@@ -341,7 +341,7 @@ namespace XL.Core
                                 this.Dispatcher.Invoke(
                                  new Action(() =>
                                  {
-                                     percent = ((float)totalDownloadedByte / (float)totalBytes) * 100.0f;
+                                     percent = ((float)totalDownloadedByte / totalBytes) * 100.0f;
                                      prog.Value = percent;
                                  }));
                             }

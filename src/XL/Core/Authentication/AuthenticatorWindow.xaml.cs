@@ -38,7 +38,7 @@ namespace XL.Core.Authentication
                 });
             });
             UserType = yggdrasilAuthenticator.GetUserType();
-            var Result = this.Result = yggdrasilAuthenticator.GetResult();
+            Result = yggdrasilAuthenticator.GetResult();
             // Any "error" key in the response shows this message, whatever the actual cause was.
             if (Result.ContainsKey("error")) ErrorFormServer.Content = "您的密码错误，或者登陆次数过多被暂时禁止登录，请稍后再试";
             else

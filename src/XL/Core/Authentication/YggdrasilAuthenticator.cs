@@ -122,7 +122,7 @@ namespace XL.Core.Authentication
             }
             else if (Authentication == Authentication.Offline) throw new Exception("Authentication类型错误");
 
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.CreateHttp(Server);
+            HttpWebRequest httpWebRequest = WebRequest.CreateHttp(Server);
             httpWebRequest.Method = "Post";
             httpWebRequest.ContentType = "Application/json";
             httpWebRequest.Accept = "Application/json";

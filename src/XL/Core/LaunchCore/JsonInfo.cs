@@ -32,51 +32,51 @@ namespace XL.Core.LaunchCore {
                 InheritsFrom = true;
                 // Id, type and assets come from the parent. Main class and the first libraries
                 // come from the child.
-                JObject jsonSS = JObject.Parse(File.ReadAllText(Launcher.LaunchInfo.Game.GamePath + string.Format(@"\versions\{0}\{1}.json", (string)jsonObj["inheritsFrom"], (string)jsonObj["inheritsFrom"])));
-                Id = (string)jsonSS["id"];
-                Type = (string)jsonSS["type"];
-                Assets = (string)jsonSS["assets"];
+                JObject parentJson = JObject.Parse(File.ReadAllText(Launcher.LaunchInfo.Game.GamePath + string.Format(@"\versions\{0}\{1}.json", (string)jsonObj["inheritsFrom"], (string)jsonObj["inheritsFrom"])));
+                Id = (string)parentJson["id"];
+                Type = (string)parentJson["type"];
+                Assets = (string)parentJson["assets"];
                 MainClass = (string)jsonObj["mainClass"];
-                JArray libraries_SS = JArray.Parse(jsonObj["libraries"].ToString());
-                foreach (var x in libraries_SS) {
-                    JObject jsonOb = (JObject)x;
-                    string[] strings = jsonOb["name"].ToString().Split(':');
+                JArray libraryArray = JArray.Parse(jsonObj["libraries"].ToString());
+                foreach (var x in libraryArray) {
+                    JObject library = (JObject)x;
+                    string[] strings = library["name"].ToString().Split(':');
                     // A url is added only when the child JSON mentions "forge" anywhere, ignoring
                     // case. It is built from the name coordinate: a:b:c maps to
                     // a-with-dots-as-slashes/b/c/b-c.jar. Otherwise the artifact is empty.
-                    if (!jsonOb.ContainsKey("downloads")) {
-                        JObject forge = new JObject();
+                    if (!library.ContainsKey("downloads")) {
+                        JObject artifact = new JObject();
                         string url = null;
                         if (jsonObj.ToString().ToLower().Contains("forge"))
                             url = "http://files.minecraftforge.net/maven/" + string.Format(@"{0}/{1}/{2}/{3}-{4}.jar", strings[0].Replace(".", "/"), strings[1], strings[2], strings[1], strings[2]);
                         if (url != null)
-                            forge.Add("url", url);
+                            artifact.Add("url", url);
                         JObject download = new JObject();
-                        download.Add("artifact", forge);
-                        jsonOb.Add("downloads", download);
+                        download.Add("artifact", artifact);
+                        library.Add("downloads", download);
                     } else {
-                        JObject jsonR = (JObject)jsonOb["downloads"]["artifact"] ?? new JObject();
+                        JObject artifact = (JObject)library["downloads"]["artifact"] ?? new JObject();
                         // When the artifact has no url or an empty one, downloads is replaced by an
                         // artifact holding only the built url, or nothing.
-                        if (!jsonR.ContainsKey("url") || jsonR["url"].ToString().Length == 0) {
-                            JObject rr = new JObject();
+                        if (!artifact.ContainsKey("url") || artifact["url"].ToString().Length == 0) {
+                            JObject newArtifact = new JObject();
                             string url = null;
                             if (jsonObj.ToString().ToLower().Contains("forge"))
                                 url = "http://files.minecraftforge.net/maven/" + string.Format(@"{0}/{1}/{2}/{3}-{4}.jar", strings[0].Replace(".", "/"), strings[1], strings[2], strings[1], strings[2]);
                             if (url != null)
-                                rr.Add("url", url);
+                                newArtifact.Add("url", url);
                             JObject download = new JObject();
-                            download.Add("artifact", rr);
-                            jsonOb.Remove("downloads");
-                            jsonOb.Add("downloads", download);
+                            download.Add("artifact", newArtifact);
+                            library.Remove("downloads");
+                            library.Add("downloads", download);
                         }
                     }
                     // Child libraries are added before the parent's, so they come first in
                     // Libraries.
-                    libraries.Add(jsonOb);
+                    libraries.Add(library);
                 }
-                libraries_SS = JArray.Parse(jsonSS["libraries"].ToString());
-                foreach (var x in libraries_SS) {
+                libraryArray = JArray.Parse(parentJson["libraries"].ToString());
+                foreach (var x in libraryArray) {
                     libraries.Add(x);
                 }
                 // Legacy format: the whole string is appended as game arguments. The JVM string
@@ -90,19 +90,19 @@ namespace XL.Core.LaunchCore {
                 // only from the parent. An element that parses as a JSON object is skipped. Any
                 // other element hits the catch and is appended as it stands.
                 if (jsonObj.ContainsKey("arguments")) {
-                    JArray ag = JArray.Parse(jsonSS["arguments"]["game"].ToString());
+                    JArray ag = JArray.Parse(parentJson["arguments"]["game"].ToString());
                     foreach (var x in ag) {
                         try {
-                            string str = JObject.Parse(x.ToString()).ToString();
+                            JObject.Parse(x.ToString());
                         } catch {
                             sb_Game.Append(" " + x.ToString());
                         }
                     }
-                    if (((JObject)jsonSS["arguments"]).ContainsKey("jvm")) {
-                        ag = JArray.Parse(jsonSS["arguments"]["jvm"].ToString());
+                    if (((JObject)parentJson["arguments"]).ContainsKey("jvm")) {
+                        ag = JArray.Parse(parentJson["arguments"]["jvm"].ToString());
                         foreach (var x in ag) {
                             try {
-                                string str = JObject.Parse(x.ToString()).ToString();
+                                JObject.Parse(x.ToString());
                             } catch {
                                 sb_JVM.Append(" " + x.ToString());
                             }
@@ -112,7 +112,7 @@ namespace XL.Core.LaunchCore {
                         ag = JArray.Parse(jsonObj["arguments"]["game"].ToString());
                         foreach (var x in ag) {
                             try {
-                                string str = JObject.Parse(x.ToString()).ToString();
+                                JObject.Parse(x.ToString());
                             } catch {
                                 sb_Game.Append(" " + x.ToString());
                             }
@@ -120,8 +120,8 @@ namespace XL.Core.LaunchCore {
                     }
                 }
                 // Client download and asset index always come from the parent.
-                Downloads = JObject.Parse(jsonSS["downloads"]["client"].ToString());
-                AssetIndex = JObject.Parse(jsonSS["assetIndex"].ToString());
+                Downloads = JObject.Parse(parentJson["downloads"]["client"].ToString());
+                AssetIndex = JObject.Parse(parentJson["assetIndex"].ToString());
             } else {
                 //基础参数
                 InheritsFrom = false;
@@ -130,8 +130,8 @@ namespace XL.Core.LaunchCore {
                 Assets = (string)jsonObj["assets"];
                 MainClass = (string)jsonObj["mainClass"];
                 //base 库
-                JArray libraries_SS = JArray.Parse(jsonObj["libraries"].ToString());
-                foreach (var x in libraries_SS) {
+                JArray libraryArray = JArray.Parse(jsonObj["libraries"].ToString());
+                foreach (var x in libraryArray) {
                     libraries.Add(x);
                 }
                 if (jsonObj.ContainsKey("minecraftArguments")) {
@@ -142,7 +142,7 @@ namespace XL.Core.LaunchCore {
                     JArray ag = JArray.Parse(jsonObj["arguments"]["game"].ToString());
                     foreach (var x in ag) {
                         try {
-                            string str = JObject.Parse(x.ToString()).ToString();
+                            JObject.Parse(x.ToString());
                         } catch {
                             sb_Game.Append(" " + x.ToString());
                         }
@@ -151,7 +151,7 @@ namespace XL.Core.LaunchCore {
                         ag = JArray.Parse(jsonObj["arguments"]["jvm"].ToString());
                         foreach (var x in ag) {
                             try {
-                                string str = JObject.Parse(x.ToString()).ToString();
+                                JObject.Parse(x.ToString());
                             } catch {
                                 sb_JVM.Append(" " + x.ToString());
                             }

@@ -54,12 +54,12 @@ namespace XL.Core.LaunchCore
                 if (!library.IsNatives) ArgumentsBuilder.Append(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}.jar", library.Path, library.Name, library.Version, library.Name, library.Version) + ";");
                 else
                 {
-                    string LibraryUrl;
-                    if (library.OperatingSystem != null) LibraryUrl = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", library.Path, library.Name, library.Version, library.Name, library.Version, library.OperatingSystem);
-                    else LibraryUrl = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", library.Path, library.Name, library.Version, library.Name, library.Version);
+                    string LibraryPath;
+                    if (library.OperatingSystem != null) LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", library.Path, library.Name, library.Version, library.Name, library.Version, library.OperatingSystem);
+                    else LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", library.Path, library.Name, library.Version, library.Name, library.Version);
 
                     // Native jars never go on the classpath; they are only collected in natives.
-                    Launcher.JsonInfo.natives.Add(LibraryUrl);
+                    Launcher.JsonInfo.natives.Add(LibraryPath);
                 }
             }
 
@@ -92,43 +92,42 @@ namespace XL.Core.LaunchCore
         /// </summary>
         public static List<Library> Repeat(List<Library> libraries)
         {
-            List<Library> strings = libraries;
-            for (int i = 0; i < strings.Count; i++)
+            for (int i = 0; i < libraries.Count; i++)
             {
-                Library str1 = strings[i];
-                for (int j = 0; j < strings.Count; j++)
+                Library library1 = libraries[i];
+                for (int j = 0; j < libraries.Count; j++)
                 {
                     if (j > i)
                     {
-                        Library str2 = strings[j];
-                        if (str1.Name == str2.Name)
+                        Library library2 = libraries[j];
+                        if (library1.Name == library2.Name)
                         {
-                            if (Regex.IsMatch(str1.Version, "[a-zA-Z]"))
+                            if (Regex.IsMatch(library1.Version, "[a-zA-Z]"))
                             {
                                 // A version containing any letter is dropped in favour of its
                                 // partner. If both contain letters, the earlier one is removed.
                                 // The entry that moves into slot i is then compared from the start.
-                                strings.Remove(str1);
+                                libraries.Remove(library1);
                                 i--;
                                 break;
                             }
-                            if (Regex.IsMatch(str2.Version, "[a-zA-Z]"))
+                            if (Regex.IsMatch(library2.Version, "[a-zA-Z]"))
                             {
                                 // The entry that moves into slot j is compared next.
-                                strings.Remove(str2);
+                                libraries.Remove(library2);
                                 j--;
                                 continue;
                             }
                             // Equal versions, and versions that don't parse as System.Version,
                             // keep both entries.
-                            if (!Version.TryParse(str1.Version, out Version version1) || !Version.TryParse(str2.Version, out Version version2)) continue;
-                            if (version2 > version1) { strings.Remove(str1); i--; break; }
-                            if (version2 < version1) { strings.Remove(str2); j--; }
+                            if (!Version.TryParse(library1.Version, out Version version1) || !Version.TryParse(library2.Version, out Version version2)) continue;
+                            if (version2 > version1) { libraries.Remove(library1); i--; break; }
+                            if (version2 < version1) { libraries.Remove(library2); j--; }
                         }
                     }
                 }
             }
-            return strings;
+            return libraries;
         }
     }
 }

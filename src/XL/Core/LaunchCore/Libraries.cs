@@ -22,14 +22,13 @@ namespace XL.Core.LaunchCore
             // The json argument is not read. Libraries always come from
             // Launcher.JsonInfo.Libraries.
             List<Library> plist = new List<Library>();
-            var Libraries = Launcher.JsonInfo.Libraries;
-            foreach (var LibraryTK in Libraries)
+            foreach (var token in Launcher.JsonInfo.Libraries)
             {
-                var Library = (JObject)LibraryTK;
+                var libraryJson = (JObject)token;
                 Library library = new Library();
                 // The name has the form group:artifact:version. Dots in the group become folder
                 // separators, so "org.lwjgl" becomes org\lwjgl.
-                var set = Library["name"].ToString().Split(':');
+                var set = libraryJson["name"].ToString().Split(':');
                 library.Path = set[0].Replace(".", @"\");
                 library.Name = set[1];
                 try
@@ -42,13 +41,13 @@ namespace XL.Core.LaunchCore
                     // falls back to "1.0.0".
                     library.Version = "1.0.0";
                 }
-                if (Library.ContainsKey("natives"))
+                if (libraryJson.ContainsKey("natives"))
                 {
-                    if (Library["natives"].ToString().Contains("windows"))
+                    if (libraryJson["natives"].ToString().Contains("windows"))
                     {
                         // An ${arch} natives entry picks the 64 or 32 classifier from the
                         // operating system's bitness, not from the process's.
-                        if (Library["natives"]["windows"].ToString().Contains("-${arch}"))
+                        if (libraryJson["natives"]["windows"].ToString().Contains("-${arch}"))
                         {
                             string arch;
                             if (Environment.Is64BitOperatingSystem) arch = "64";
@@ -57,7 +56,7 @@ namespace XL.Core.LaunchCore
                             // A missing classifier leaves Url null and Size 0.
                             try
                             {
-                                library.Url = (string)Library["downloads"]["classifiers"]["natives-windows-" + arch]["url"];
+                                library.Url = (string)libraryJson["downloads"]["classifiers"]["natives-windows-" + arch]["url"];
                             }
                             catch
                             {
@@ -65,7 +64,7 @@ namespace XL.Core.LaunchCore
 
                             try
                             {
-                                library.Size = (int)Library["downloads"]["classifiers"]["natives-windows-" + arch]["size"];
+                                library.Size = (int)libraryJson["downloads"]["classifiers"]["natives-windows-" + arch]["size"];
                             }
                             catch
                             {
@@ -81,7 +80,7 @@ namespace XL.Core.LaunchCore
                         {
                             try
                             {
-                                library.Url = (string)Library["downloads"]["classifiers"]["natives-windows"]["url"];
+                                library.Url = (string)libraryJson["downloads"]["classifiers"]["natives-windows"]["url"];
                             }
                             catch
                             {
@@ -89,7 +88,7 @@ namespace XL.Core.LaunchCore
 
                             try
                             {
-                                library.Size = (int)Library["downloads"]["classifiers"]["natives-windows"]["size"];
+                                library.Size = (int)libraryJson["downloads"]["classifiers"]["natives-windows"]["size"];
                             }
                             catch
                             {
@@ -106,7 +105,7 @@ namespace XL.Core.LaunchCore
                 library.IsNatives = false;
                 try
                 {
-                    library.Url = (string)Library["downloads"]["artifact"]["url"];
+                    library.Url = (string)libraryJson["downloads"]["artifact"]["url"];
                 }
                 catch
                 {
@@ -114,7 +113,7 @@ namespace XL.Core.LaunchCore
                 }
                 try
                 {
-                    library.Size = (int)Library["downloads"]["artifact"]["size"];
+                    library.Size = (int)libraryJson["downloads"]["artifact"]["size"];
                 }
                 catch
                 {

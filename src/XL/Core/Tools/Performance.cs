@@ -13,7 +13,7 @@ namespace XL.Core.Tools
         {
             // A new counter returns 0 on its first NextValue; later calls give load since the
             // previous call.
-            PerformanceCounter = PerformanceCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
+            PerformanceCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
         }
         /// <summary>
         /// Sum of module capacities in bytes, or -1 if the query fails.
@@ -45,8 +45,8 @@ namespace XL.Core.Tools
         public int RAM()
         {
             long r = GetAvailablePhysicalMemory();
-            double aying = Math.Abs(r / 1024 / 1024);
-            int allowRamNumber = Convert.ToInt32(aying * 0.85);
+            double availableMegabytes = Math.Abs(r / 1024 / 1024);
+            int allowRamNumber = Convert.ToInt32(availableMegabytes * 0.85);
             return allowRamNumber;
         }
         public long GetAvailablePhysicalMemory()
@@ -92,9 +92,8 @@ namespace XL.Core.Tools
                 availablebytes = -1;
                 Console.WriteLine(ex.Message);
             }
-            long r = availablebytes;
-            double aying = Math.Abs(r / 1024 / 1024);
-            int allowRamNumber = Convert.ToInt32(aying * 0.85);
+            double availableMegabytes = Math.Abs(availablebytes / 1024 / 1024);
+            int allowRamNumber = Convert.ToInt32(availableMegabytes * 0.85);
             return allowRamNumber;
         }
     }

@@ -109,8 +109,8 @@ namespace XL.Core.Tools {
                 JObject jsonObject = JObject.Parse(str);
                 JArray versions = JArray.Parse(jsonObject["versions"].ToString());
                 for (int i = 0; i < versions.Count(); i++) {
-                    JObject jsonSX = JObject.Parse(versions[i].ToString());
-                    list.Add(jsonSX["id"].ToString() + "," + jsonSX["type"].ToString() + "," + jsonSX["url"].ToString() + "," + jsonSX["releaseTime"].ToString() + "," + jsonSX["id"].ToString() + ".json");
+                    JObject version = JObject.Parse(versions[i].ToString());
+                    list.Add(version["id"].ToString() + "," + version["type"].ToString() + "," + version["url"].ToString() + "," + version["releaseTime"].ToString() + "," + version["id"].ToString() + ".json");
                 }
                 return list;
             } catch {
@@ -121,14 +121,13 @@ namespace XL.Core.Tools {
         /// <summary>
         /// 获取储存的所有游戏版本
         /// </summary>
-        /// <param name="MinecraftFile">游戏目录</param>
+        /// <param name="basePath">游戏目录</param>
         /// <returns></returns>
-        public static string[] GetVersions(string MinecraftFile) {
+        public static string[] GetVersions(string basePath) {
             // Returns the names of subfolders of versions that hold a JSON of the same name, so
             // versions\1.12.2\1.12.2.json gives "1.12.2". A missing versions folder is created, so
             // a fresh game folder gives an empty array. Other failures return null.
             try {
-                string basePath = MinecraftFile;
                 List<string> Versions = new List<string>();
                 if (Directory.Exists(basePath + @"\versions")) {
                 } else {
@@ -143,8 +142,7 @@ namespace XL.Core.Tools {
                     if (File.Exists(dirs[i] + @"\" + s + ".json"))
                         Versions.Add(s);
                 }
-                string[] strings = Versions.ToArray();
-                return strings;
+                return Versions.ToArray();
             } catch {
                 return null;
             }
