@@ -168,18 +168,18 @@ namespace XL.Core
                 // as dynamic.
                 if (xlinternational == null) { return null; }
 
-                string xldatesep = xlinternational[17];
-                string xlshorttimesep = xlinternational[21];
-                string xllongdatesep = xlinternational[20];
-                string xllongtimesep = xlinternational[19];
+                string dateSeparator = xlinternational[17];
+                string dayCode = xlinternational[21];
+                string monthCode = xlinternational[20];
+                string yearCode = xlinternational[19];
 
                 // The pattern is built by concatenating the looked-up entries in a fixed order,
                 // ten pieces in all. If an entry holds one character, the result is ten characters
                 // long. Changing the order changes the produced pattern.
                 return (
-                    xllongdatesep + xllongdatesep + xldatesep + xlshorttimesep +
-                    xlshorttimesep + xldatesep + xllongtimesep + xllongtimesep +
-                    xllongtimesep + xllongtimesep
+                    monthCode + monthCode + dateSeparator + dayCode +
+                    dayCode + dateSeparator + yearCode + yearCode +
+                    yearCode + yearCode
                 );
             }
         }
@@ -191,16 +191,16 @@ namespace XL.Core
                 dynamic xlinternational = xlbuiltins?.AsTypeOf<dynamic>();
                 if (xlinternational == null) { return null; }
 
-                string xlshortdatesep = xlinternational[18];
-                string xltimesep = xlinternational[22];
-                string xllongdatesep = xlinternational[23];
-                string xllongtimesep = xlinternational[24];
+                string timeSeparator = xlinternational[18];
+                string hourCode = xlinternational[22];
+                string minuteCode = xlinternational[23];
+                string secondCode = xlinternational[24];
 
                 // This pattern has eight pieces, taken from a different set of entries than the
                 // date pattern.
                 return (
-                            xltimesep + xltimesep + xlshortdatesep + xllongdatesep +
-                            xllongdatesep + xlshortdatesep + xllongtimesep + xllongtimesep
+                            hourCode + hourCode + timeSeparator + minuteCode +
+                            minuteCode + timeSeparator + secondCode + secondCode
                         );
             }
         }

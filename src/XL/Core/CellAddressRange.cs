@@ -65,7 +65,7 @@ namespace XL.Core
             // and D4 in that order.
             foreach (var range in _addressRange.Split(',').Select(it => it.Trim()))
             {
-                foreach (var cell in range.Split(':').Select(adrress => new CellAddress(adrress)))
+                foreach (var cell in range.Split(':').Select(address => new CellAddress(address)))
                 {
                     yield return cell;
                 }

@@ -1,5 +1,4 @@
 using XL.Core.Interfaces;
-using IXlComObject = XL.Core.Interfaces.IXLComObject;
 using System;
 using System.Runtime.InteropServices;
 
@@ -12,7 +11,7 @@ namespace XL.Core
 	public abstract class XLBase<T> : IXLComObject, IDisposable where T : class
 	{
 		readonly object _comObject;
-		readonly IXlComObject _parent;
+		readonly IXLComObject _parent;
 
 		/// <summary>
 		/// Yields null when the wrapped object is not a T.
@@ -32,11 +31,11 @@ namespace XL.Core
 
 		private volatile bool _isDisposed = false;
 		public virtual string Name => null;
-		public IXlComObject Parent => _parent;
+		public IXLComObject Parent => _parent;
 		public bool IsDisposed => _isDisposed;
         public bool IsNull => _comObject == null;
 
-        internal XLBase(object comExcelRef, IXlComObject parent)
+        internal XLBase(object comExcelRef, IXLComObject parent)
 		{
 			_comObject = comExcelRef;
 			_parent = parent;
