@@ -28,7 +28,7 @@ namespace XL.Core.LaunchCore
         /// <returns></returns>
         public List<DownloadFile> Verifier(DownloadSource downloadSource, List<Library> libraries)
         {
-            List<Library> plugins = LaunchArguments.Repeat(libraries);
+            List<Library> uniqueLibraries = LaunchArguments.Repeat(libraries);
             List<DownloadFile> Files = new List<DownloadFile>();
 
             // For the Mojang source, api stays empty and is never used.
@@ -40,58 +40,58 @@ namespace XL.Core.LaunchCore
             {
                 //验证主Json
                 string JarPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{1}.jar", Launcher.JsonInfo.Id, Launcher.JsonInfo.Id);
-                DownloadFile DownloadFile1 = new DownloadFile();
-                DownloadFile1.Name = Launcher.JsonInfo.Id + ".jar";
-                DownloadFile1.Path = JarPath;
+                DownloadFile clientJar = new DownloadFile();
+                clientJar.Name = Launcher.JsonInfo.Id + ".jar";
+                clientJar.Path = JarPath;
                 // Downloads["url"] must exist, or the indexer returns null and ToString throws.
-                DownloadFile1.Url = Launcher.JsonInfo.Downloads["url"].ToString();
-                if (downloadSource != DownloadSource.Mojang) DownloadFile1.Url = DownloadFile1.Url.Replace("https://launcher.mojang.com/", api);
+                clientJar.Url = Launcher.JsonInfo.Downloads["url"].ToString();
+                if (downloadSource != DownloadSource.Mojang) clientJar.Url = clientJar.Url.Replace("https://launcher.mojang.com/", api);
                 if (File.Exists(JarPath))
                 {
                     // The main jar is only size-checked. Its content is not hashed.
-                    if (!(new FileInfo(JarPath).Length == (int)Launcher.JsonInfo.Downloads["size"])) Files.Add(DownloadFile1);
+                    if (!(new FileInfo(JarPath).Length == (int)Launcher.JsonInfo.Downloads["size"])) Files.Add(clientJar);
                 }
-                else Files.Add(DownloadFile1);
+                else Files.Add(clientJar);
             }
             else
             {
                 //验证主Json
                 string JarPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\versions\\{0}\\{1}.jar", Launcher.LaunchInfo.Game.Selected_Version, Launcher.LaunchInfo.Game.Selected_Version);
-                DownloadFile DownloadFile1 = new DownloadFile();
-                DownloadFile1.Name = Launcher.JsonInfo.Id + ".jar";
-                DownloadFile1.Path = JarPath;
-                DownloadFile1.Url = Launcher.JsonInfo.Downloads["url"].ToString();
-                if (downloadSource != DownloadSource.Mojang) DownloadFile1.Url = DownloadFile1.Url.Replace("https://launcher.mojang.com/", api);
+                DownloadFile clientJar = new DownloadFile();
+                clientJar.Name = Launcher.JsonInfo.Id + ".jar";
+                clientJar.Path = JarPath;
+                clientJar.Url = Launcher.JsonInfo.Downloads["url"].ToString();
+                if (downloadSource != DownloadSource.Mojang) clientJar.Url = clientJar.Url.Replace("https://launcher.mojang.com/", api);
                 if (File.Exists(JarPath))
                 {
-                    if (!(new FileInfo(JarPath).Length == (int)Launcher.JsonInfo.Downloads["size"])) Files.Add(DownloadFile1);
+                    if (!(new FileInfo(JarPath).Length == (int)Launcher.JsonInfo.Downloads["size"])) Files.Add(clientJar);
                 }
-                else Files.Add(DownloadFile1);
+                else Files.Add(clientJar);
             }
             if (Launcher.LaunchInfo.Game.ComplementaryResources)
             {
                 //验证资源
-                string json = Launcher.LaunchInfo.Game.GamePath + string.Format("\\assets\\indexes\\{0}.json", Launcher.JsonInfo.Assets);
+                string indexPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\assets\\indexes\\{0}.json", Launcher.JsonInfo.Assets);
                 // The asset index file is read from disk and must already exist when
                 // ComplementaryResources is set.
-                var jobj1 = JObject.Parse(File.ReadAllText(json))["objects"];
+                var objects = JObject.Parse(File.ReadAllText(indexPath))["objects"];
 
-                foreach (JToken jobj in jobj1)
+                foreach (JToken token in objects)
                 {
-                    JProperty jobj2 = (JProperty)jobj;
-                    var jobj3 = JObject.Parse(jobj2.Value.ToString());
-                    var Resources = jobj3["hash"].ToString();
+                    JProperty property = (JProperty)token;
+                    var asset = JObject.Parse(property.Value.ToString());
+                    var hash = asset["hash"].ToString();
                     // Asset objects are stored under a folder named for the first two hash
                     // characters. Example: hash "ab12…" goes to objects\ab\ab12….
-                    if (!Directory.Exists(Launcher.LaunchInfo.Game.GamePath + "\\assets\\objects\\" + Resources.Substring(0, 2))) Directory.CreateDirectory(Launcher.LaunchInfo.Game.GamePath + "\\assets\\objects\\" + Resources.Substring(0, 2));
-                    string ResourceUrl = string.Format(@"http://resources.download.minecraft.net/{0}/{1}", Resources.Substring(0, 2), Resources);
+                    if (!Directory.Exists(Launcher.LaunchInfo.Game.GamePath + "\\assets\\objects\\" + hash.Substring(0, 2))) Directory.CreateDirectory(Launcher.LaunchInfo.Game.GamePath + "\\assets\\objects\\" + hash.Substring(0, 2));
+                    string ResourceUrl = string.Format(@"http://resources.download.minecraft.net/{0}/{1}", hash.Substring(0, 2), hash);
                     if (downloadSource != DownloadSource.Mojang) ResourceUrl = ResourceUrl.Replace("http://resources.download.minecraft.net/", api + "assets/");
-                    string ResourcesPath = Launcher.LaunchInfo.Game.GamePath + "\\assets\\objects\\" + Resources.Substring(0, 2) + "\\" + Resources;
+                    string ResourcesPath = Launcher.LaunchInfo.Game.GamePath + "\\assets\\objects\\" + hash.Substring(0, 2) + "\\" + hash;
                     // An asset that already exists is never queued again, whatever its size.
                     if (!File.Exists(ResourcesPath))
                     {
                         DownloadFile DownloadFile = new DownloadFile();
-                        DownloadFile.Name = Resources;
+                        DownloadFile.Name = hash;
                         DownloadFile.Path = ResourcesPath;
                         DownloadFile.Url = ResourceUrl;
                         Files.Add(DownloadFile);
@@ -100,30 +100,30 @@ namespace XL.Core.LaunchCore
             }
 
             //验证依赖
-            foreach (Library Plugin in plugins)
+            foreach (Library library in uniqueLibraries)
             {
                 string LibraryPath;
-                if (!Plugin.IsNatives) LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version);
+                if (!library.IsNatives) LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}.jar", library.Path, library.Name, library.Version, library.Name, library.Version);
                 else
                 {
-                    if (Plugin.OperatingSystem != null) LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version, Plugin.OperatingSystem);
-                    else LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", Plugin.Path, Plugin.Name, Plugin.Version, Plugin.Name, Plugin.Version);
+                    if (library.OperatingSystem != null) LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows-{5}.jar", library.Path, library.Name, library.Version, library.Name, library.Version, library.OperatingSystem);
+                    else LibraryPath = Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\{3}-{4}-natives-windows.jar", library.Path, library.Name, library.Version, library.Name, library.Version);
                 }
                 // The library folder is created ahead of time so the downloader can write into it.
-                if (!Directory.Exists(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\", Plugin.Path, Plugin.Name, Plugin.Version))) Directory.CreateDirectory(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\", Plugin.Path, Plugin.Name, Plugin.Version));
+                if (!Directory.Exists(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\", library.Path, library.Name, library.Version))) Directory.CreateDirectory(Launcher.LaunchInfo.Game.GamePath + string.Format("\\libraries\\{0}\\{1}\\{2}\\", library.Path, library.Name, library.Version));
                 if (File.Exists(LibraryPath))
                 {
                     // A Size of 0 means the size was unknown, so an existing file is accepted as
                     // it is.
-                    if (Plugin.Size != 0)
+                    if (library.Size != 0)
                     {
-                        if (new FileInfo(LibraryPath).Length != Plugin.Size)
+                        if (new FileInfo(LibraryPath).Length != library.Size)
                         {
                             DownloadFile DownloadFile = new DownloadFile();
                             DownloadFile.Path = LibraryPath;
-                            DownloadFile.Url = Plugin.Url;
+                            DownloadFile.Url = library.Url;
                             if (downloadSource != DownloadSource.Mojang) DownloadFile.Url = ApiReplace(DownloadFile.Url, api);
-                            if (Plugin.Version != null) DownloadFile.Name = Path.GetFileName(LibraryPath);
+                            if (library.Version != null) DownloadFile.Name = Path.GetFileName(LibraryPath);
                             else DownloadFile.Name = Path.GetFileName(LibraryPath);
                             Files.Add(DownloadFile);
                         }
@@ -133,7 +133,7 @@ namespace XL.Core.LaunchCore
                 {
                     DownloadFile DownloadFile = new DownloadFile();
                     DownloadFile.Path = LibraryPath;
-                    DownloadFile.Url = Plugin.Url;
+                    DownloadFile.Url = library.Url;
                     if (downloadSource != DownloadSource.Mojang)
                     {
                         // Any exception from the URL rewrite is swallowed, so the entry keeps its
@@ -147,8 +147,8 @@ namespace XL.Core.LaunchCore
 
                         }
                     }
-                    if (Plugin.Version != null) DownloadFile.Name = string.Format("{0}-{1}.jar", Plugin.Name, Plugin.Version);
-                    else DownloadFile.Name = string.Format("{0}.jar", Plugin.Name);
+                    if (library.Version != null) DownloadFile.Name = string.Format("{0}-{1}.jar", library.Name, library.Version);
+                    else DownloadFile.Name = string.Format("{0}.jar", library.Name);
 
                     Files.Add(DownloadFile);
                 }
