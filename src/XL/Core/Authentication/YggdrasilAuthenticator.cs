@@ -128,9 +128,9 @@ namespace XL.Core.Authentication
             httpWebRequest.Accept = "Application/json";
 
             //发送Post数据
-            byte[] data_by = Encoding.UTF8.GetBytes(PostJson);
+            byte[] data = Encoding.UTF8.GetBytes(PostJson);
             Stream stream = httpWebRequest.GetRequestStream();
-            stream.Write(data_by, 0, data_by.Length);
+            stream.Write(data, 0, data.Length);
             stream.Close();
 
 
@@ -170,10 +170,10 @@ namespace XL.Core.Authentication
                     var obj = new JObject();
                     obj.Add("accessToken", AccessToken);
                     obj.Add("clientToken", ClientToken);
-                    var obj1 = new JObject();
-                    obj1.Add("id", Launcher.LaunchInfo.Player.UUID);
-                    obj1.Add("name", Launcher.LaunchInfo.Player.Name);
-                    obj.Add("selectedProfile", obj1);
+                    var profile = new JObject();
+                    profile.Add("id", Launcher.LaunchInfo.Player.UUID);
+                    profile.Add("name", Launcher.LaunchInfo.Player.Name);
+                    obj.Add("selectedProfile", profile);
                     this.Result = obj;
                     ClientToken_p = (string)Result["clientToken"];
                     DisplayName_p = (string)Result["selectedProfile"]["name"];
@@ -186,12 +186,12 @@ namespace XL.Core.Authentication
             if (this.Authentication == Authentication.Refresh)
             {
                 this.Result = JObject.Parse(new StreamReader(result.GetResponseStream()).ReadToEnd());
-                var obj = new JObject();
-                obj.Add("id", Launcher.LaunchInfo.Player.UUID);
-                obj.Add("name", Launcher.LaunchInfo.Player.Name);
+                var profile = new JObject();
+                profile.Add("id", Launcher.LaunchInfo.Player.UUID);
+                profile.Add("name", Launcher.LaunchInfo.Player.Name);
                 // A refresh response without a profile is given one made from the current player's
                 // UUID and name; the profile the server returns is kept.
-                if (!this.Result.ContainsKey("selectedProfile")) this.Result.Add("selectedProfile", obj);
+                if (!this.Result.ContainsKey("selectedProfile")) this.Result.Add("selectedProfile", profile);
                 if (!this.Result.ContainsKey("error"))
                 {
                     DisplayName_p = (string)Result["selectedProfile"]["name"];
