@@ -30,13 +30,9 @@ namespace XL.Core.Extensions
                     return null;
                 using (var range = columns[cell.ToString()])
                 {
-                    // Dynamic dispatch is used here so the wrapped object's Columns collection can
-                    // be indexed without a typed overload. The same pattern appears in GetRow.
-                    dynamic xlRange = range?.AsTypeOf<dynamic>().Columns;
-                    // The inner range is disposed on return, but ret is taken from it through a
-                    // dynamic call and is returned to the caller. The caller owns ret and must
-                    // dispose it. Excel's collection starts at 1, so item 1 is the first column.
-                    Range ret = xlRange != null ? xlRange[1] : null;
+                    // The item is viewed as a Range, whose Columns are indexed from 0 (Excel is
+                    // handed 1), so item 0 is the first column. The same pattern appears in GetRow.
+                    Range ret = range?.AsRange()?.Columns?[0]?.AsRange();
                     return ret != null && !ret.IsNull ? ret
                         : null;
                 }
@@ -57,8 +53,7 @@ namespace XL.Core.Extensions
                     return null;
                 using (var range = rows[cell.ToString()])
                 {
-                    dynamic xlRange = range?.AsTypeOf<dynamic>()?.Rows;
-                    Range ret = xlRange != null ? xlRange[1] : null;
+                    Range ret = range?.AsRange()?.Rows?[0]?.AsRange();
                     return ret != null && !ret.IsNull ? ret
                         : null;
                 }
