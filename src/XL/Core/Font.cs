@@ -70,8 +70,8 @@ namespace XL.Core
                 {
                     // Yields the default style when the value is DBNull or of another type, which
                     // covers mixed underline styles.
-                    return behavior.IsTypeOf<XlUnderlineStyle>()
-                        ? behavior.AsTypeOf<XlUnderlineStyle>()
+                    return behavior.IsTypeOf<int>()
+                        ? (XlUnderlineStyle)behavior.AsTypeOf<int>()
                         : default(XlUnderlineStyle);
                 }
             }

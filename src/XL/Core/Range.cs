@@ -130,10 +130,10 @@ namespace XL.Core
 
                 using (var behavior = new XLGeneric(this.ComObject.HorizontalAlignment, this))
                 {
-                    // Mixed alignments across the range do not match the enum, so they read as the
-                    // default value.
-                    return behavior.IsTypeOf<Microsoft.Office.Interop.Excel.XlHAlign>()
-                        ? behavior.AsTypeOf<Microsoft.Office.Interop.Excel.XlHAlign>()
+                    // Excel answers a number; mixed alignments across the range give Null, so they
+                    // read as the default value.
+                    return behavior.IsTypeOf<int>()
+                        ? (Microsoft.Office.Interop.Excel.XlHAlign)behavior.AsTypeOf<int>()
                         : default(Microsoft.Office.Interop.Excel.XlHAlign);
                 }
             }
@@ -149,8 +149,8 @@ namespace XL.Core
 
                 using (var behavior = new XLGeneric(this.ComObject.VerticalAlignment, this))
                 {
-                    return behavior.IsTypeOf<Microsoft.Office.Interop.Excel.XlVAlign>()
-                        ? behavior.AsTypeOf<Microsoft.Office.Interop.Excel.XlVAlign>()
+                    return behavior.IsTypeOf<int>()
+                        ? (Microsoft.Office.Interop.Excel.XlVAlign)behavior.AsTypeOf<int>()
                         : default(Microsoft.Office.Interop.Excel.XlVAlign);
                 }
             }
